@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using DG.Tweening;
+
+public class BottomButtonEffect : MonoBehaviour {
+
+    public GameObject m_EffectImageObject = null;
+
+	void Start () {
+        m_EffectImageObject.SetActive(false);
+
+        Button btn = this.GetComponent<Button>();
+        if(btn != null)
+        {
+            btn.onClick.AddListener(() => 
+            {
+                m_EffectImageObject.SetActive(false);
+                m_EffectImageObject.SetActive(true);
+            });
+        }
+
+	}
+}
