@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using StaticData.Data;
 using StaticData;
-using DG.Tweening;
 
 public class AchievementItem : MonoBehaviour
 {

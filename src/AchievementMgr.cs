@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using StaticData.Data;
 using StaticData;
-using DG.Tweening;
 
 public class Achievement
 {

@@ -108,7 +108,7 @@ public class AdManager : MonoBehaviour {
 		return mInstance.mCurAwardedAdMgr.IsAwardedAdValid ();
 	}
 
-	public static void ShowAwardedAd(System.Action finishAction, System.Action cancelAction, string situation)
+	public static void ShowAwardedAd(System.Action finishAction, System.Action cancelAction, string situation = "")
 	{
 		if (mInstance == null)
 			return;

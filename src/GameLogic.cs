@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using StaticData;
 using StaticData.Data;
-using Garden.FlowerPlant;
 
 public class GameLogic : LogicStateMachine
 {

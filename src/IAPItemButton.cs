@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using StaticData;
 using StaticData.Data;
-using StaticData.Enum;
 
 /// <summary>
 /// Buy button for one IAP entry, found by its ref name in IAPManager.

@@ -40,6 +40,7 @@ public class IAPManager : MonoBehaviour {
                 mIapDic.Add(data.mRefName, data);
             }
         }
+        IOSIAPPluginUtil.PLCreate(new List<IAPData>(mIapDic.Values).ConvertAll(d => d.mIAPID).ToArray());
     }
 
 	public static string GetIApID(string refName){
@@ -86,13 +87,14 @@ public class IAPManager : MonoBehaviour {
         mInstance._BuyIAP(iapID);
     }
 
-	//实现相应平台的具体购买
+	// The mask stays up until the store answers (OnIAPSucceeded / OnIAPFailed).
 	private void _BuyIAP(string iapID){
-    
+        m_BlackMask.SetActive(true);
+        IOSIAPPluginUtil.PLBuy(iapID);
 	}
 
 	public void Restore(){
-		
+		IOSIAPPluginUtil.PLRestoreIAP();
 	}
 	
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Static entry points for iOS purchases.
@@ -7,11 +6,14 @@ using MiniJSON;
 public class IOSIAPPluginUtil {
 
 	public static void PLCreate(string[] productIdentifiers){
+		AppStorePlugin.CreateProducts(productIdentifiers);
 	}
 	
 	public static void PLBuy(string productIdentifier){
+		AppStorePlugin.Buy(productIdentifier);
 	}
 
 	public static void PLRestoreIAP(){
+		AppStorePlugin.RestorePurchases();
 	}
 }

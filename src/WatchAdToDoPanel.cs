@@ -5,13 +5,14 @@ using UnityEngine.UI;
 /// <summary>
 /// 广告面板逻辑
 /// </summary>
-public class AddMovePanel : MonoBehaviour {
+public class WatchAdToDoPanel : MonoBehaviour {
     public Button m_WatchAdBtn;           // 观看视频广告按钮
     public GameObject m_AdLoadFailedText; // 视频广告加载失败提示文本
     public Animation m_AdBtnGlowAnim;     // 广告按钮发光动画
 
     private Action mAddMoveAction;        // 奖励视频广告 Action
     private Action mCancelAction;        // 取消（广告存在但未播放完成）Action
+    private string mSituation;           // 统计用的广告场景
 
     void Start() {
     }
@@ -30,12 +31,13 @@ public class AddMovePanel : MonoBehaviour {
     /**
      * 在游戏中显示面板
      */
-    public void Show(Action addMoveAction, Action cancelAction) {
+    public void Show(Action addMoveAction, Action cancelAction, string situation) {
         // Activating first triggers OnEnable, which resets the button state before the callbacks
         // are stored.
         gameObject.SetActive(true);
         this.mAddMoveAction = addMoveAction;
         this.mCancelAction = cancelAction;
+        this.mSituation = situation;
     }
 
     /// <summary>
@@ -73,7 +75,8 @@ public class AddMovePanel : MonoBehaviour {
                 // 回调：广告未播放完成
                 mCancelAction?.Invoke();
                 ClosePanel();
-            }
+            },
+            mSituation
         );
     }
 

@@ -1,0 +1,58 @@
+using UnityEngine;
+
+/// <summary>
+/// Saved values over PlayerPrefs; bools are stored as 0/1.
+/// </summary>
+public class CryptoPrefs
+{
+    public static string GetString(string key, string defaultValue)
+    {
+        return PlayerPrefs.GetString(key, defaultValue);
+    }
+
+    public static void SetString(string key, string value)
+    {
+        PlayerPrefs.SetString(key, value);
+    }
+
+    public static int GetInt(string key, int defaultValue)
+    {
+        return PlayerPrefs.GetInt(key, defaultValue);
+    }
+
+    public static void SetInt(string key, int value)
+    {
+        PlayerPrefs.SetInt(key, value);
+    }
+
+    public static bool GetBool(string key, bool defaultValue)
+    {
+        return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
+    }
+
+    public static void SetBool(string key, bool value)
+    {
+        PlayerPrefs.SetInt(key, value ? 1 : 0);
+    }
+
+    public static void Save()
+    {
+        PlayerPrefs.Save();
+    }
+}
+
+public class SerialNumber
+{
+    public static string Generate()
+    {
+        return System.Guid.NewGuid().ToString("N");
+    }
+}
+
+public class LaunchCounter
+{
+    public static void OnAppLaunched()
+    {
+        CryptoPrefs.SetInt("LaunchCount", CryptoPrefs.GetInt("LaunchCount", 0) + 1);
+    }
+}
