@@ -13,7 +13,7 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     const float FrameTime = 1f / 30;
-    const string Usage = "commands: load SCENE | click PATH | link r,c r,c ... | drag x,y x,y ... | wait SECONDS | show";
+    const string Usage = "commands: load SCENE [PARAM] | click PATH | link r,c r,c ... | drag x,y x,y ... | wait SECONDS | show";
 
     static string sSceneName = string.Empty;
 
@@ -25,6 +25,7 @@ public static class Program
         {
             Run(line);
         }
+        Engine.Quit();
     }
 
     /// <summary>
@@ -54,7 +55,7 @@ public static class Program
         switch (words[0])
         {
             case "load":
-                SceneManager.LoadScene(arg);
+                SceneLoader.LoadScene(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
                 Frame();
                 break;
             case "click":
@@ -163,12 +164,26 @@ public static class Program
                 Console.WriteLine(PathOf(text.transform) + ": " + text.text);
             }
         }
+        // a flower's number is printed with the board
+        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+        {
+            if (text.GetComponent<Flower>() == null)
+            {
+                Console.WriteLine(PathOf(text.transform) + ": " + text.text);
+            }
+        }
+        foreach (SpriteRenderer sprite in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>())
+        {
+            Console.WriteLine(PathOf(sprite.transform) + ": sprite " + (sprite.sprite == null ? "none" : sprite.sprite.name));
+        }
 
         Board board = GameObject.Find("Board")?.GetComponent<Board>();
         if (board == null)
         {
             return;
         }
+        MagicBottle bottle = GameLogic.mInstance.m_MagicBottle;
+        Console.WriteLine("bottle: " + bottle.CurPetals + " / " + bottle.NeedPetals + " petals");
         // Row 0 is at the bottom, so the top row is printed first.
         Console.WriteLine("board (row: col 0..), top row first:");
         List<List<Flower>> rows = board.FlowerList;

@@ -85,11 +85,21 @@ public static class Scenes
         return button;
     }
 
+    // A full-screen background that takes the touches under a panel: stretched from 0,0 to 1,1, as in a scene file.
+    static Image Cover(GameObject panel)
+    {
+        RectTransform rect = panel.AddComponent<RectTransform>();
+        rect.anchorMin = new Vector2(0, 0);
+        rect.anchorMax = new Vector2(1, 1);
+        Image image = panel.GetComponent<Image>();
+        return image != null ? image : panel.AddComponent<Image>();
+    }
+
     // A panel that a rewarded ad unlocks (more moves, undo).
     static WatchAdToDoPanel AdPanel(GameObject parent, string name)
     {
         WatchAdToDoPanel panel = Add<WatchAdToDoPanel>(parent, name);
-        panel.gameObject.AddComponent<Image>();
+        Cover(panel.gameObject);
         panel.gameObject.AddComponent<FadeOut>();
         panel.m_WatchAdBtn = Btn(panel.gameObject, "WatchAdBtn", panel.OnWatchAdBtn);
         panel.m_AdBtnGlowAnim = panel.m_WatchAdBtn.gameObject.AddComponent<Animation>();
@@ -130,10 +140,11 @@ public static class Scenes
         Add<SoundMgr>(root, "SoundMgr");
 
         IAPManager iap = Add<IAPManager>(root, "IAPManager");
-        iap.m_BlackMask = Img(iap.gameObject, "BlackMask").gameObject;
+        iap.m_BlackMask = Cover(Obj("BlackMask", iap.gameObject)).gameObject;
 
         AchievementMgr achievementMgr = Add<AchievementMgr>(root, "AchievementMgr");
         AchievementPage page = Add<AchievementPage>(achievementMgr.gameObject, "AchievementPage", false);
+        Cover(page.gameObject);
         page.gameObject.AddComponent<FadeOut>();
         achievementMgr.m_AchievementPage = page;
         page.m_ScrollView = Add<ScrollRect>(page.gameObject, "ScrollView");
@@ -165,7 +176,7 @@ public static class Scenes
 
         SFChargeMgr charge = Add<SFChargeMgr>(root, "SFChargeMgr");
         charge.m_ChargePanel = Obj("ChargePanel", charge.gameObject);
-        charge.m_BlackMask = Img(charge.m_ChargePanel, "BlackMask");
+        charge.m_BlackMask = Cover(Obj("BlackMask", charge.m_ChargePanel));
         charge.m_AdNotAvailableTip = Txt(charge.m_ChargePanel, "AdNotAvailableTip").gameObject;
         charge.m_ReturnButton = Btn(charge.m_ChargePanel, "ReturnBtn", charge.OnReturnButton).gameObject;
         string[] packs = { "", "SuperFlower1", "SuperFlower2", "SuperFlower3" };
@@ -244,7 +255,9 @@ public static class Scenes
         up.m_YellowScoreText = Txt(up.m_YellowScoreTextBg.gameObject, "Yellow");
         up.m_GreenScoreTextBg = Img(goals, "GreenBg");
         up.m_GreenScoreText = Txt(up.m_GreenScoreTextBg.gameObject, "Green");
-        up.m_ColorScoreTipObj = Txt(up.gameObject, "ColorScoreTip").gameObject;
+        Text colorScoreTip = Txt(up.gameObject, "ColorScoreTip");
+        colorScoreTip.text = StringMgr.Get("ColorScoreTip");
+        up.m_ColorScoreTipObj = colorScoreTip.gameObject;
         Btn(up.gameObject, "AchievementBtn", up.OnAchievementButton);
         SuperFlowerCounter(up.gameObject, SFChargeMgr.Show);
 
@@ -280,6 +293,7 @@ public static class Scenes
         logic.m_AddMovePanel = AdPanel(canvas, "AddMovePanel");
 
         LevelPassPage pass = Add<LevelPassPage>(canvas, "LevelPassPage");
+        Cover(pass.gameObject);
         pass.m_Animation = pass.gameObject.AddComponent<Animation>();
         pass.m_CountText = Txt(pass.gameObject, "CountText");
         Btn(pass.gameObject, "ClaimBtn", pass.OnClaimBtn);
@@ -288,7 +302,7 @@ public static class Scenes
         logic.m_LevelPassedPage = pass;
 
         IapRecommendPanel recommend = Add<IapRecommendPanel>(canvas, "IapRecommendPanel");
-        recommend.m_Panel = Img(recommend.gameObject, "Panel").gameObject;
+        recommend.m_Panel = Cover(Obj("Panel", recommend.gameObject)).gameObject;
         recommend.m_Panel.AddComponent<FadeOut>();
         recommend.m_RemoveAdItem = Add<ShopItem_RemoveAd>(recommend.m_Panel, "RemoveAdItem");
         Btn(recommend.m_RemoveAdItem.gameObject, "BuyBtn", recommend.m_RemoveAdItem.OnBuyBtn);
@@ -302,7 +316,7 @@ public static class Scenes
         result.m_GameLoseUI = lose.gameObject;
         lose.m_Page1 = Obj("Page1", lose.gameObject);
         lose.m_Page1.AddComponent<Animation>();
-        lose.m_P1_BgMask = Img(lose.m_Page1, "BgMask");
+        lose.m_P1_BgMask = Cover(Obj("BgMask", lose.m_Page1));
         lose.m_P1_LevelText = Txt(lose.m_Page1, "LevelText");
         lose.m_P1_LevelProgress = Add<StageProgressController>(lose.m_Page1, "LevelProgress");
         lose.m_P1_LevelProgress.m_Progress = lose.m_P1_LevelProgress.gameObject.AddComponent<Slider>();
@@ -314,7 +328,7 @@ public static class Scenes
         revival.gameObject.AddComponent<Button>().onClick.AddListener(revival.OnClick);
         lose.m_Page2 = Obj("Page2", lose.gameObject);
         lose.m_Page2.AddComponent<Animation>();
-        lose.m_P2_BgMask = Img(lose.m_Page2, "BgMask");
+        lose.m_P2_BgMask = Cover(Obj("BgMask", lose.m_Page2));
         lose.m_P2_LevelText = Txt(lose.m_Page2, "LevelText");
         lose.m_P2_ScoreText = Txt(lose.m_Page2, "ScoreText");
         lose.m_P2_HighScoreText = Txt(lose.m_Page2, "HighScoreText");
@@ -327,7 +341,7 @@ public static class Scenes
 
         // pause menu: consent form (Europe only), ad removal
         ShopAndMenuMgr menu = Add<ShopAndMenuMgr>(canvas, "ShopAndMenuMgr");
-        menu.m_MenuPanel = Obj("MenuPanel", menu.gameObject);
+        menu.m_MenuPanel = Cover(Obj("MenuPanel", menu.gameObject)).gameObject;
         Btn(menu.m_MenuPanel, "ReturnBtn", menu.OnReturnBtn);
         IAPItemButton removeAd = Add<IAPItemButton>(menu.m_MenuPanel, "RemoveAdBtn");
         removeAd.m_IapRefName = "RemoveAd";
@@ -336,7 +350,7 @@ public static class Scenes
         menu.gameObject.AddComponent<ShowOnlyForEuropeUser>().m_GameObjects = new[] { Btn(menu.m_MenuPanel, "ConsentBtn", AdmobMgr.ShowConsentForm).gameObject };
 
         WatchAdDialog dialog = Add<WatchAdDialog>(canvas, "WatchAdDialog");
-        dialog.m_CanvasUI = Obj("DialogUI", dialog.gameObject);
+        dialog.m_CanvasUI = Cover(Obj("DialogUI", dialog.gameObject)).gameObject;
         dialog.m_WatchAdBonusUI = Txt(dialog.m_CanvasUI, "BonusUI").gameObject;
         dialog.m_WatchAdContinueUI = Txt(dialog.m_CanvasUI, "ContinueUI").gameObject;
         Btn(dialog.m_CanvasUI, "WatchAdBtn", dialog.OnWatchAdBtn);
@@ -352,6 +366,8 @@ public static class Scenes
             icon.transform.position = new Vector3(i % 5 * 1.4f - 2.8f, i / 5 * 2.5f - 4.5f, 0);
             icon.m_LevelNumber = Add<TextMesh>(icon.gameObject, "LevelNumber");
             icon.m_LightTower = Add<SpriteRenderer>(icon.gameObject, "LightTower");
+            icon.m_LightOnSprite = Resources.Load<Sprite>("LevelIcon/LightOn");
+            icon.m_LightOffSprite = Resources.Load<Sprite>("LevelIcon/LightOff");
             icon.m_Bridge = Add<SpriteRenderer>(icon.gameObject, "Bridge");
             icon.m_GirlStandPos = Obj("GirlStandPos", icon.gameObject).transform;
             icon.m_StairEndPos = Obj("StairEndPos", icon.gameObject).transform;
@@ -378,8 +394,8 @@ public static class Scenes
         garden.m_WaterBtn = Btn(canvas, "WaterBtn", garden.OnWaterBtn);
         garden.m_PotBtn = Btn(canvas, "PotBtn", garden.OnPotBtn);
         garden.m_WaterProgress = Add<Slider>(canvas, "WaterProgress").gameObject.AddComponent<SmoothProgress>();
-        garden.m_ProgressText = Txt(canvas, "ProgressText");
-        garden.m_LevelText = Txt(canvas, "LevelText");
+        garden.m_ProgressText = Txt(garden.m_WaterProgress.gameObject, "ProgressText");
+        garden.m_LevelText = Txt(garden.m_WaterProgress.gameObject, "LevelText");
         garden.m_FlowerUnlockInfo = Obj("UnlockInfo", canvas);
         garden.m_FlowerUnlockText = Txt(garden.m_FlowerUnlockInfo, "UnlockText");
         garden.m_FlowerUnlockPriceText = Txt(garden.m_FlowerUnlockInfo, "PriceText");
@@ -394,7 +410,7 @@ public static class Scenes
 
         PotMgr pots = Add<PotMgr>(canvas, "PotMgr");
         pots.m_PotPanel = Obj("PotPanel", pots.gameObject);
-        pots.m_BlackMask = Img(pots.m_PotPanel, "BlackMask");
+        pots.m_BlackMask = Cover(Obj("BlackMask", pots.m_PotPanel));
         pots.m_PotScrollView = Obj("ScrollView", pots.m_PotPanel);
         pots.m_PotListRoot = Add<RectTransform>(pots.m_PotScrollView, "Content");
         pots.m_UpArrow = Obj("UpArrow", pots.m_PotPanel);

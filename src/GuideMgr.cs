@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using StaticData;
 
 /// <summary>
@@ -20,6 +21,15 @@ public class GuideMgr : MonoBehaviour
     void Awake()
     {
         mInstance = this;
+        m_GuidePanel.SetActive(false);
+        SceneManager.activeSceneChanged += OnSceneChanged;
+    }
+
+    // A guide belongs to its scene: an open one, its finish action and the queue go when the scene changes.
+    void OnSceneChanged(Scene from, Scene to)
+    {
+        mGuideQueue.Clear();
+        mFinishAction = null;
         m_GuidePanel.SetActive(false);
     }
 

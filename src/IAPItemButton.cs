@@ -42,7 +42,7 @@ public class IAPItemButton : MonoBehaviour {
 	}
 
 	public void OnItemPriceUpdated(object param){
-		
+		RefreshInfo ();
 	}
 
 	private void RefreshInfo(){

@@ -15,6 +15,21 @@ public class MagicBottle : MonoBehaviour
 
     void Start()
     {
+        UpdateNeedPetals();
+    }
+
+    void OnEnable()
+    {
+        EventMgr.AddEventHandler("BottleLevelChanged", UpdateNeedPetals);
+    }
+
+    void OnDisable()
+    {
+        EventMgr.RemoveEventHandler("BottleLevelChanged", UpdateNeedPetals);
+    }
+
+    void UpdateNeedPetals(object param = null)
+    {
         mNeedPetals = StaticDataMgr.mInstance.mBottleLevelDataMap[(ushort)GlobalData.MagicBottleLevel].mNeedPetals;
     }
 
@@ -35,14 +50,14 @@ public class MagicBottle : MonoBehaviour
     }
 
     /// <summary>
-    /// The fill-energy button: a watched rewarded ad fills the bottle up.
+    /// The fill-energy button: offers the fill on WatchAdDialog's bonus page; its watched ad fills the bottle up.
     /// </summary>
     public void OnFillEnergyBtn()
     {
-        AdManager.ShowAwardedAd(delegate()
+        WatchAdDialog.Show(WatchAdDialog.EType.Bonus, delegate()
         {
             AddPetals(mNeedPetals - mCurPetals);
             EventMgr.FireEvent("AdFillBottle");
-        }, null, "FillBottle");
+        });
     }
 }

@@ -95,6 +95,24 @@ namespace UnityEngine
             PlayerPrefs.Reset();
         }
 
+        // Stand-in only: ends the run as Unity quits an app: focus lost and OnApplicationQuit for every script, then every
+        // object destroyed (OnDisable, OnDestroy) and PlayerPrefs written.
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in sBehaviours.ToArray())
+                if (b.mEnabled && !b.mDestroyed)
+                {
+                    MethodInfo focus = FindMethod(b.GetType(), "OnApplicationFocus", 1);
+                    if (focus != null)
+                        Call(b, focus, new object[] { false });
+                    Send(b, "OnApplicationQuit");
+                }
+            foreach (GameObject go in sObjects.ToArray())
+                if (go.transform.parent == null)
+                    DestroyNow(go);
+            PlayerPrefs.Save();
+        }
+
         internal static void LoadPendingScene()
         {
             while (sDepth == 0 && sPendingScene != null)

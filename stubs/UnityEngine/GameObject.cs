@@ -183,12 +183,15 @@ namespace UnityEngine
         }
     }
 
-    // anchoredPosition is the local x/y (anchors and pivot at the centre).
+    // anchoredPosition is the local x/y (pivot at the centre; the anchors are kept, not laid out).
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
 
         internal Vector2 mSizeDelta = new Vector2(100, 100);
+
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {

@@ -26,26 +26,40 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; } = new EventSystem();
 
-        // No UI raycasting here: the pointer is never over a UI object.
-        public bool IsPointerOverGameObject() { return false; }
+        // No layout here: the pointer is over a UI object while an active raycast-target graphic covers the screen
+        // (anchors stretched from 0,0 to 1,1); a graphic with no RectTransform covers nothing.
+        public bool IsPointerOverGameObject()
+        {
+            foreach (UI.Graphic g in FindObjectsOfType<UI.Graphic>())
+            {
+                RectTransform rt = g.transform as RectTransform;
+                if (g.raycastTarget && rt != null && rt.anchorMin.x == 0 && rt.anchorMin.y == 0 && rt.anchorMax.x == 1 && rt.anchorMax.y == 1)
+                    return true;
+            }
+            return false;
+        }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Text : MonoBehaviour
+    public class Graphic : MonoBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
+    }
+
+    public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
 
         // No font here: 15 pixels per character.
         public float preferredWidth { get { return 15 * (text ?? "").Length; } }
     }
 
-    public class Image : MonoBehaviour
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
 
         public void SetNativeSize() { }
     }

@@ -34,16 +34,17 @@ public class JobTests : GameTest
     [Fact]
     public void J02_Intro_GirlWalksAndLooksUp_GuideShows_CloseOrSkipGoesToAward()
     {
-        Run("click Canvas/SkipBtn");
-        Assert.True(Active("AwardMgr"));
-        PlayerPrefs.DeleteAll(); // no award taken today
-        Relaunch();
-
         GirlController girl = Find<GirlController>("Girl");
         Wait(5);
         Assert.Equal(0.5f, girl.transform.position.x, 3);
         Assert.True(girl.m_GirlAnimator.GetCurrentAnimatorStateInfo(0).IsName("stand_lookup"));
         Assert.Equal(StringMgr.Get("Intro1"), TextAt("GuidePanel/GuideText"));
+        Run("click Canvas/SkipBtn");
+        Assert.True(Active("AwardMgr") && !Active("GuidePanel"));
+
+        PlayerPrefs.DeleteAll(); // no award taken today
+        Relaunch();
+        Wait(5);
         Run("click GuidePanel/CloseBtn");
         Wait(1);
         Assert.True(Active("AwardMgr"));
@@ -188,14 +189,17 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J09_MagicBottle_FillsFromScoreAndByAd_FillButtonCoolsDown60s()
+    public void J09_MagicBottle_LevelStartOffersAdFill_FillsFromScore_FillButtonCoolsDown60s()
     {
-        StartGame();
+        CryptoPrefs.SetBool("guide_Guide_BubbleFlower_P1", true);
+        StartGame(6);
+        Assert.True(Active("DialogUI/BonusUI"));
+        Assert.Equal((0, 0), (Logic.mAddSuperFlower, Logic.m_MagicBottle.CurPetals));
+        Run("click DialogUI/WatchAdBtn");
+        Assert.Equal((1, 0), (Logic.mAddSuperFlower, Logic.m_MagicBottle.CurPetals));
         SetBoard("0,0:R20", "0,1:R20", "0,2:R20");
         Run("link 0,0 0,1 0,2");
-        Assert.Equal((1, 100), (Logic.mAddSuperFlower, Logic.m_MagicBottle.CurPetals));
-        Run("click FillEnergy/FillEnergyBtn");
-        Assert.Equal((2, 0), (Logic.mAddSuperFlower, Logic.m_MagicBottle.CurPetals));
+        Assert.Equal((2, 100), (Logic.mAddSuperFlower, Logic.m_MagicBottle.CurPetals));
         Button fill = Find<Button>("FillEnergy/FillEnergyBtn");
         Wait(59);
         Assert.False(fill.interactable);
@@ -237,15 +241,15 @@ public class JobTests : GameTest
         panel.TryShow();
         Run("click UpgradeBottleItem/BuyBtn");
         Wait(0.5f);
-        Assert.Equal(2, GlobalData.MagicBottleLevel);
+        Assert.Equal((2, 420), (GlobalData.MagicBottleLevel, Logic.m_MagicBottle.NeedPetals));
         Assert.False(panel.gameObject.activeSelf);
         IAPManager.BuyIAP("superflower2");
         Assert.Equal(105, GlobalData.SuperFlowerCount);
-        EventMgr.FireEvent("UpdateProductPrice", "superflower1|" + 1.49f);
-        Assert.Equal(1.49f, IAPManager.GetIAPData("SuperFlower1").mPrice);
 
         LinkOnLastMove();
         Run("click AddMovePanel/CloseBtn");
+        EventMgr.FireEvent("UpdateProductPrice", "revival|" + 2.99f);
+        Assert.Equal(2.99f.ToString(), TextAt("BuyRevivalBtn/PriceText"));
         GameLogic old = Logic;
         Run("click Page1/BuyRevivalBtn");
         Wait(2);
@@ -277,11 +281,11 @@ public class JobTests : GameTest
         AdManager.ShowInterstitial(() => closed++, "");
         Assert.Equal(2, closed);
 
-        bool finished = false;
-        WatchAdDialog.Show(WatchAdDialog.EType.Continue, () => finished = true);
-        Assert.True(Active("DialogUI/ContinueUI") && !Active("DialogUI/BonusUI"));
+        var filled = Events("AdFillBottle");
+        Run("click FillEnergy/FillEnergyBtn");
+        Assert.True(Active("DialogUI/BonusUI") && !Active("DialogUI/ContinueUI") && filled.Count == 0);
         Run("click DialogUI/WatchAdBtn");
-        Assert.True(finished && !Active("DialogUI"));
+        Assert.True(filled.Count == 1 && !Active("DialogUI"));
 
         VersionInfo.mCurChannel = GlobalDefine.EChannel.TapTap;
         Relaunch();
@@ -321,9 +325,9 @@ public class JobTests : GameTest
         Assert.Equal(new[] { false, false, true }, new ushort[] { 1, 2, 3 }.Select(FlowerPlant.PlantData.IsPlantLocked));
         Run("click Canvas/WaterBtn");
         Run("click Canvas/WaterBtn");
-        Assert.Equal((3, "2/2"), (GlobalData.SuperFlowerCount, TextAt("Canvas/ProgressText")));
+        Assert.Equal((3, "2/2"), (GlobalData.SuperFlowerCount, TextAt("WaterProgress/ProgressText")));
         Wait(1);
-        Assert.Equal(("2", "0/3"), (TextAt("Canvas/LevelText"), TextAt("Canvas/ProgressText")));
+        Assert.Equal(("2", "0/3"), (TextAt("WaterProgress/LevelText"), TextAt("WaterProgress/ProgressText")));
 
         FlowerListScroller scroller = Find<FlowerListScroller>("FlowerListRoot");
         Run("click Canvas/RightBtn");
@@ -392,6 +396,8 @@ public class JobTests : GameTest
         Run("click DownPanel/PauseBtn");
         Assert.True(Active("MenuPanel"));
         Assert.True(Active("PauseBtn/Effect"));
+        Link(FindLink());
+        Assert.Equal((0, 30), (Logic.mScore, Logic.mLeftMoves));
         float time = Time.time;
         Wait(1);
         Assert.Equal(time, Time.time);
