@@ -37,19 +37,22 @@ public class AdManager : MonoBehaviour {
 	void Update()
 	{
 		// Items are removed only after they have run, so an action queued during this loop still
-		// runs this frame.
-		while (mActionsWillRunInMainThread.Count > 0) {
-			System.Action action = mActionsWillRunInMainThread [0];
-			if (action != null)
-				action ();
-			mActionsWillRunInMainThread.RemoveAt (0);
+		// runs this frame. The lock keeps ad callbacks on other threads from adding meanwhile.
+		lock (mActionsWillRunInMainThread) {
+			while (mActionsWillRunInMainThread.Count > 0) {
+				System.Action action = mActionsWillRunInMainThread [0];
+				if (action != null)
+					action ();
+				mActionsWillRunInMainThread.RemoveAt (0);
+			}
 		}
 	}
 
 	void RunInMainThread(System.Action action)
 	{
 		if (action != null)
-			mActionsWillRunInMainThread.Add (action);
+			lock (mActionsWillRunInMainThread)
+				mActionsWillRunInMainThread.Add (action);
 	}
 
 	void Init()

@@ -196,7 +196,7 @@ public class AdmobMgr : IAdMgr {
 	public void ShowInterstitial(System.Action onCloseAction)
 	{
 		// The close callback is stored first, since the load-failure and close handlers call it
-		// later.
+		// later; once it has run it is cleared, so it runs once.
 		mInterstitialCloseAction = onCloseAction;
 
         if (mInterstitialAd != null) {
@@ -208,6 +208,7 @@ public class AdmobMgr : IAdMgr {
             else if (mInterstitialCloseAction != null)
             {
                 mInterstitialCloseAction();
+                mInterstitialCloseAction = null;
             }
 
         }
@@ -217,6 +218,7 @@ public class AdmobMgr : IAdMgr {
             if (mInterstitialCloseAction != null)
             {
                 mInterstitialCloseAction();
+                mInterstitialCloseAction = null;
             }
             RequestInterstitial();
         }
@@ -328,6 +330,8 @@ public class AdmobMgr : IAdMgr {
 	public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
         Debug.Log("AwardedVideoAdLoadFailed:" + args.Message);
+        // Only a close requests a new video otherwise, and no video can show until one loads.
+        RequestRewardedVideo ();
     }
 
 	public void HandleRewardBasedVideoOpened(object sender, EventArgs args)
@@ -371,11 +375,12 @@ public class AdmobMgr : IAdMgr {
 			+ args.Message);
         
         // A load failure also runs the close callback, so a caller still waiting on a show can
-        // continue.
+        // continue. The failed ad is dropped, so the next ShowInterstitial requests a new one.
         if (mInterstitialCloseAction != null)
         {
             mInterstitialCloseAction();
         }
+        CloseInterstitial();
 
 
     }
@@ -386,8 +391,7 @@ public class AdmobMgr : IAdMgr {
 	}
 
 	/// <summary>
-	/// The callback runs before reloading; RequestInterstitial swaps in a new object but leaves the
-	/// callback field as it is.
+	/// The callback runs and is cleared before reloading, so a failed reload does not run it again.
 	/// </summary>
 	public void HandleOnAdClosed(object sender, EventArgs args)
 	{
@@ -396,6 +400,7 @@ public class AdmobMgr : IAdMgr {
 		if (mInterstitialCloseAction != null) {
 			mInterstitialCloseAction();
 		}
+		mInterstitialCloseAction = null;
 		
 		//force reload a new interstital
 		RequestInterstitial ();

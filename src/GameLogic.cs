@@ -491,46 +491,45 @@ public class GameLogic : LogicStateMachine
             }
         }
 
-        // This is an else-if chain, so only the lowest threshold crossed fires in one call. For
-        // example, a jump from 4000 to 12000 grants only the 5000 achievement; 10000 is granted on
-        // a later call that crosses it.
+        // Each threshold is checked on its own, so a jump from 4000 to 12000 grants both the 5000
+        // and the 10000 achievement.
         if (oldScore < 5000 && mScore >= 5000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_5000");
         }
-        else if (oldScore < 10000 && mScore >= 10000)
+        if (oldScore < 10000 && mScore >= 10000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_10000");
         }
-        else if (oldScore < 30000 && mScore >= 30000)
+        if (oldScore < 30000 && mScore >= 30000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_30000");
         }
-        else if (oldScore < 80000 && mScore >= 80000)
+        if (oldScore < 80000 && mScore >= 80000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_80000");
         }
-        else if (oldScore < 150000 && mScore >= 150000)
+        if (oldScore < 150000 && mScore >= 150000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_150000");
         }
-        else if (oldScore < 300000 && mScore >= 300000)
+        if (oldScore < 300000 && mScore >= 300000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_300000");
         }
-        else if (oldScore < 450000 && mScore >= 450000)
+        if (oldScore < 450000 && mScore >= 450000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_450000");
         }
-        else if (oldScore < 550000 && mScore >= 550000)
+        if (oldScore < 550000 && mScore >= 550000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_550000");
         }
-        else if (oldScore < 800000 && mScore >= 800000)
+        if (oldScore < 800000 && mScore >= 800000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_800000");
         }
-        else if (oldScore < 1000000 && mScore >= 1000000)
+        if (oldScore < 1000000 && mScore >= 1000000)
         {
             AchievementMgr.ActiveAchievement("TotalScore_1000000");
         }

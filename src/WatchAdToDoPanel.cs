@@ -23,8 +23,9 @@ public class WatchAdToDoPanel : MonoBehaviour {
         m_WatchAdBtn.interactable = true;
         m_AdLoadFailedText.SetActive(false);
         // Polling starts only 0.8 s after each enable and then repeats every 0.5 s, so the button
-        // stays clickable and the failure text stays hidden until the first check. Nothing in the
-        // shown code calls CancelInvoke, so repeated enables may stack pollers.
+        // stays clickable and the failure text stays hidden until the first check. The poller of an
+        // earlier enable is cancelled first, so repeated enables keep one.
+        CancelInvoke("UpdateAdButtonState");
         InvokeRepeating("UpdateAdButtonState", 0.8f, 0.5f);
     }
 

@@ -430,12 +430,12 @@ namespace Garden
         }
 
         /// <summary>
-        /// Makes the pot permanent and saves it. The achievement fires even when the pot is
-        /// unchanged.
+        /// Makes the pot permanent and saves it; a pot on trial is replaced even by the saved one.
+        /// The achievement fires even when the pot is unchanged.
         /// </summary>
         public void ChangePot(ushort potID)
         {
-            if (potID != Data.mPotID)
+            if (potID != Data.mPotID || mTryingPot)
             {
                 LoadPot(potID);
                 Data.mPotID = potID;

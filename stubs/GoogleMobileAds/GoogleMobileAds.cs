@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api), only what AdmobMgr uses:
 // a plain ad service where every load completes at once and a shown ad is watched to the end.
+// Only a test's own call to FailNextLoadsForTest makes loads fail, as a real service does with no fill.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,23 @@ namespace GoogleMobileAds.Api
         public static void Initialize(string appId)
         {
             Debug.Log("MobileAds.Initialize " + appId);
+        }
+
+        private static int sLoadsToFail;
+
+        // For tests only: nothing in the game or the example calls this.
+        public static void FailNextLoadsForTest(int count)
+        {
+            sLoadsToFail = count;
+        }
+
+        // Each interstitial or rewarded load uses up one of the failures left.
+        internal static bool LoadFails()
+        {
+            if (sLoadsToFail == 0)
+                return false;
+            sLoadsToFail--;
+            return true;
         }
     }
 
@@ -88,7 +106,9 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            mLoaded = true;
+            mLoaded = !MobileAds.LoadFails();
+            if (!mLoaded)
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
         }
 
         public bool IsLoaded()
@@ -142,8 +162,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            mLoaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            mLoaded = !MobileAds.LoadFails();
+            if (!mLoaded)
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            else
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded()

@@ -18,7 +18,7 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string mDataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     readonly TextWriter mStdout = Console.Out;
-    readonly StringWriter mLog = new StringWriter();
+    protected readonly StringWriter mLog = new StringWriter();
 
     protected GameTest()
     {
@@ -32,6 +32,7 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         VersionInfo.mCurChannel = GlobalDefine.EChannel.GooglePlay;
         AppStorePlugin.SetAnswerPaidForTest(false);
+        GoogleMobileAds.Api.MobileAds.FailNextLoadsForTest(0);
         Environment.SetEnvironmentVariable("CONSENT_IN_EUROPE", null);
         AdmobMgr.mIsInEurope = false;
         Garden.GardenMgr.mNeedShowGuide = false;

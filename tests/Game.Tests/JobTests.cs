@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using StaticData;
 using Garden;
+using GoogleMobileAds.Api;
 using Xunit;
 
 /// <summary>
@@ -157,7 +159,7 @@ public class JobTests : GameTest
         Run("click LevelPassPage/DoubleClaimBtn");
         Wait(5);
         Assert.Equal(5 + reward * 5, GlobalData.SuperFlowerCount);
-        Assert.Equal((1, 1), (GlobalData.ProverbCount, (int)GlobalData.CurLevel));
+        Assert.Equal((1, 1, 0), (GlobalData.ProverbCount, (int)GlobalData.CurLevel, GlobalData.SavedTotalScore));
         Assert.Equal("Temple", TextAt("Canvas/Title"));
     }
 
@@ -271,15 +273,24 @@ public class JobTests : GameTest
         GameObject.Find("EventMgr").SendMessage("OnNativeEvent", "IsInEurope|no");
         Assert.False(consent.activeSelf);
 
+        // the reload after each ad fails once: the video is requested again, the close callback
+        // does not run twice, and the failed interstitial gives way to a new load at the next show
         int rewarded = 0, closed = 0;
+        MobileAds.FailNextLoadsForTest(1);
         AdManager.ShowAwardedAd(() => rewarded++, null);
+        Assert.True(AdManager.IsAwardedAdValid());
+        MobileAds.FailNextLoadsForTest(1);
         AdManager.ShowInterstitial(() => closed++, "");
         Assert.Equal((0, 0), (rewarded, closed));
         Wait(0);
         Assert.Equal((1, 1), (rewarded, closed));
+        AdManager.ShowInterstitial(() => closed++, "");
+        AdManager.ShowInterstitial(() => closed++, "");
+        Wait(0);
+        Assert.Equal((3, 2), (closed, Regex.Matches(mLog.ToString(), "InterstitialAd shown").Count));
         AdManager.SetAdOff();
         AdManager.ShowInterstitial(() => closed++, "");
-        Assert.Equal(2, closed);
+        Assert.Equal(4, closed);
 
         var filled = Events("AdFillBottle");
         Run("click FillEnergy/FillEnergyBtn");
@@ -360,6 +371,10 @@ public class JobTests : GameTest
     {
         GlobalData.CurLevel = 4;
         PlayerPrefs.SetInt("PotCount2", 1);
+        GameObject markedPot3 = new GameObject("Pot3");
+        foreach (string child in new[] { "BottomPos", "FlowerPos", "Pot3Mark" })
+            new GameObject(child).transform.parent = markedPot3.transform;
+        Resources.RegisterPrefab("Pots/Pot3", markedPot3);
         Run("load Garden");
         FlowerPlant plant = GardenMgr.GetCurPlant();
         Run("click Canvas/PotBtn");
@@ -387,6 +402,12 @@ public class JobTests : GameTest
         GlobalData.AddSuperFlower(15, false);
         Run("click TryPotUI/OKBtn");
         Assert.Equal((3, 1, 0), ((int)plant.Data.mPotID, PotMgr.GetPot(2).Data.Count, GlobalData.SuperFlowerCount));
+
+        // confirming the saved pot while another is on trial shows the saved one again
+        plant.TryUsePot(2);
+        plant.ChangePot(3);
+        Wait(0);
+        Assert.True(Active(plant.name + "/Pot/Pot3Mark"));
     }
 
     [Fact]
