@@ -95,8 +95,8 @@ public class AchievementMgr : MonoBehaviour
         foreach (var v in masterDataMap)
         {
             AchievementData data = v.Value;
-            Achievement achievenment = new Achievement(data);
-            mAchievementDic.Add(achievenment.mName, achievenment);
+            Achievement achievement = new Achievement(data);
+            mAchievementDic.Add(achievement.mName, achievement);
         }
     }
 

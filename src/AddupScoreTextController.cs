@@ -40,7 +40,7 @@ public class AddupScoreTextController : MonoBehaviour {
         }
     }
 
-    public static void OnCombo(int increadedBallCount, EColorType ballType)
+    public static void OnCombo(int increasedCount, EColorType ballType)
     {
         if (mInstance == null)
             return;
@@ -48,15 +48,15 @@ public class AddupScoreTextController : MonoBehaviour {
         mInstance.m_ScoreNumberText.text = string.Empty;
         mInstance.m_ComplimentText.text = string.Empty;
         
-        if (increadedBallCount == 3)
+        if (increasedCount == 3)
         {
             mInstance.m_ComplimentText.text = StaticData.StringMgr.Get("Compliment1");
         }
-        else if (increadedBallCount >= 4 && increadedBallCount < 6)
+        else if (increasedCount >= 4 && increasedCount < 6)
         {
             mInstance.m_ComplimentText.text = StaticData.StringMgr.Get("Compliment2");
         }
-        else if (increadedBallCount >= 6)
+        else if (increasedCount >= 6)
         {
             mInstance.m_ComplimentText.text = StaticData.StringMgr.Get("Compliment3");
         }
@@ -68,7 +68,7 @@ public class AddupScoreTextController : MonoBehaviour {
         mInstance.m_ComplimentText.gameObject.SetActive(true);
         mInstance.Invoke("HideComplimentText", 1.0f);
 
-		if(increadedBallCount > 0)
+		if(increasedCount > 0)
 		{
             GameObject effectObj = null;
 			if(ballType == EColorType.Blue)

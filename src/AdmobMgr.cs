@@ -30,7 +30,7 @@ public class AdmobMgr : IAdMgr {
 	private InterstitialAd mInterstitialAd;
 	private RewardBasedVideoAd mRewardedVideo;
 	private System.Action mAwardedAdSuccess;
-	private System.Action mAwardedAdFailded;
+	private System.Action mAwardedAdFailed;
 	private System.Action mInterstitialCloseAction;
 	/// <summary>
 	/// Static so ShowOnlyForEuropeUser can read it; it stays false until the "IsInEurope" event
@@ -162,7 +162,7 @@ public class AdmobMgr : IAdMgr {
 		// Callbacks are stored before the ready check; the success one runs later from
 		// HandleRewardBasedVideoRewarded.
 		mAwardedAdSuccess = succAction;
-		mAwardedAdFailded = failedAction;
+		mAwardedAdFailed = failedAction;
 		
 		// A missing or unloaded video fails at once, so the caller is never left waiting.
 		if(mRewardedVideo == null || !mRewardedVideo.IsLoaded()){

@@ -64,7 +64,7 @@ public class FlowerListScroller : MonoBehaviour {
     public bool HasPrevious { get { return mCurIndex > 0; } }
     bool mMouseDown;
     Vector3 mMouseDownPos = Vector3.zero;
-    Vector3 mMoueDownRootPos = Vector3.zero;
+    Vector3 mMouseDownRootPos = Vector3.zero;
     void Update()
     {
         if (!mInitialized)
@@ -76,7 +76,7 @@ public class FlowerListScroller : MonoBehaviour {
             mMouseDownPos = H.PointerPosition;
             // The drag is relative to where both pointer and root were at press time, so the root
             // follows the finger with no jump.
-            mMoueDownRootPos = transform.position;
+            mMouseDownRootPos = transform.position;
             mMouseDown = true;
             mNeedAutoScroll = false;
         }
@@ -118,7 +118,7 @@ public class FlowerListScroller : MonoBehaviour {
             // Converting through the camera moves the root in world units, matching the finger on
             // screen.
             Vector3 diff = Camera.main.ScreenToWorldPoint(H.PointerPosition) - Camera.main.ScreenToWorldPoint(mMouseDownPos);
-            Vector3 pos = mMoueDownRootPos + diff;
+            Vector3 pos = mMouseDownRootPos + diff;
             pos.x = Mathf.Min(mXStartPos, pos.x);
             pos.x = Mathf.Max(mXEndPos, pos.x);
             pos.y = transform.position.y;

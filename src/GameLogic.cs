@@ -134,7 +134,7 @@ public class GameLogic : LogicStateMachine
         ChangeState("Game", string.Empty);
     }
 
-    void StartGameFromLevel(ushort fromLevel, int curTotoalScore, int redScore, int blueScore, int greenScore, int yellowScore)
+    void StartGameFromLevel(ushort fromLevel, int curTotalScore, int redScore, int blueScore, int greenScore, int yellowScore)
     {
         // Time may be paused by a previous screen, so it is restored before the level starts.
         Time.timeScale = 1f;
@@ -153,7 +153,7 @@ public class GameLogic : LogicStateMachine
 
         mAddMoveTimes = 0;
         mAddSuperFlower = 0;
-        mScore = curTotoalScore;
+        mScore = curTotalScore;
         mRedAddupScore = redScore;
         mBlueAddupScore = blueScore;
         mGreenAddupScore = greenScore;

@@ -55,7 +55,7 @@ public class GirlController : MonoBehaviour {
 		}
 	}
 
-	public void WalkToPos(Vector3[] toPosList, System.Action moveFinshAction = null, float moveSpeedScale = 1)
+	public void WalkToPos(Vector3[] toPosList, System.Action moveFinishAction = null, float moveSpeedScale = 1)
 	{
 		if (mMoveProcess != null) {
 			StopCoroutine (mMoveProcess);
@@ -64,10 +64,10 @@ public class GirlController : MonoBehaviour {
 		// Speed is in world units per second and is scaled by the screen ratio, so it looks the
 		// same across resolutions.
 		float speed = 0.9f * moveSpeedScale * UIAdapter.ScreenRatioChangedValue;
-		mMoveProcess = StartCoroutine(_MoveProcess(toPosList, speed, moveFinshAction));
+		mMoveProcess = StartCoroutine(_MoveProcess(toPosList, speed, moveFinishAction));
 	}
 
-	IEnumerator _MoveProcess(Vector3[] toPosList, float speed, System.Action moveFinshAction ) {
+	IEnumerator _MoveProcess(Vector3[] toPosList, float speed, System.Action moveFinishAction ) {
 
 		// Waiting one frame lets a coroutine stopped in WalkToPos end before this one reads the
 		// position.
@@ -154,8 +154,8 @@ public class GirlController : MonoBehaviour {
 		// This is cleared before the callback runs, so the callback can start a new walk without
 		// it being stopped here.
 		mMoveProcess = null;
-		if (moveFinshAction != null)
-			moveFinshAction ();
+		if (moveFinishAction != null)
+			moveFinishAction ();
 	}
 
 	public void Stand() {

@@ -43,7 +43,7 @@ public class IAPManager : MonoBehaviour {
         IOSIAPPluginUtil.PLCreate(new List<IAPData>(mIapDic.Values).ConvertAll(d => d.mIAPID).ToArray());
     }
 
-	public static string GetIApID(string refName){
+	public static string GetIAPID(string refName){
         if (mInstance == null)
             return string.Empty;
 

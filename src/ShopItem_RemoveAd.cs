@@ -7,6 +7,6 @@ public class ShopItem_RemoveAd : MonoBehaviour
 {
     public void OnBuyBtn()
     {
-        IAPManager.BuyIAP(IAPManager.GetIApID("RemoveAd"));
+        IAPManager.BuyIAP(IAPManager.GetIAPID("RemoveAd"));
     }
 }

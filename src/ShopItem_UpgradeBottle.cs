@@ -7,6 +7,6 @@ public class ShopItem_UpgradeBottle : MonoBehaviour
 {
     public void OnBuyBtn()
     {
-        IAPManager.BuyIAP(IAPManager.GetIApID("BottleLv" + (GlobalData.MagicBottleLevel + 1)));
+        IAPManager.BuyIAP(IAPManager.GetIAPID("BottleLv" + (GlobalData.MagicBottleLevel + 1)));
     }
 }

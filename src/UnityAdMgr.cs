@@ -14,7 +14,7 @@ public class UnityAdMgr : IAdMgr
 
     // game id
     private string mGameID = "YOUR_UNITY_ADS_GAME_ID";
-    private string mInterstitalID = "video";
+    private string mInterstitialID = "video";
     private string mRewardedVideoID = "rewardedVideo";
 
     private Action mRewardedFinishAction;
@@ -44,7 +44,7 @@ public class UnityAdMgr : IAdMgr
     {
 
         // When not ready the callback runs at once and the stored callback is left unchanged.
-        if(Monetization.IsReady(mInterstitalID) == false)
+        if(Monetization.IsReady(mInterstitialID) == false)
         {
             Debug.Log("UnityAdMgr:Intersitial is not ready");
             if (onCloseAction != null)
@@ -56,7 +56,7 @@ public class UnityAdMgr : IAdMgr
         mInterstitialCloseAction = onCloseAction;
 
 		ShowAdPlacementContent ad = null;
-		ad = Monetization.GetPlacementContent(mInterstitalID) as ShowAdPlacementContent;
+		ad = Monetization.GetPlacementContent(mInterstitialID) as ShowAdPlacementContent;
 
         // Define optional show parameters. For regular interstitial and banner ads, except for useDefaultEndScreen property,
         // we recommend defining options for per-show callbacks only when customizing behavior is needed.
