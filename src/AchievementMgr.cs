@@ -115,16 +115,16 @@ public class AchievementMgr : MonoBehaviour
             return;
         }
 
-        Achievement achi = mAchievementDic[name];
-        if (achi.mAchieved)
+        Achievement achievement = mAchievementDic[name];
+        if (achievement.mAchieved)
             return;
 
-        achi.Active();
+        achievement.Active();
         EventMgr.FireEvent("AchievementUnreadStateChagned", true);
 
         string tipTitle = StringMgr.Get("GetAchievementTitle");
-        string tipContent = achi.GetTitle();
-        Sprite tipIcon = achi.GetIcon();
+        string tipContent = achievement.GetTitle();
+        Sprite tipIcon = achievement.GetIcon();
         GameTipMgr.AddTextIconTip(tipTitle, tipContent, tipIcon, null);
         SoundMgr.PlaySoundEffect("Achievement", 1.0f);
     }

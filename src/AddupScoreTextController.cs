@@ -40,7 +40,7 @@ public class AddupScoreTextController : MonoBehaviour {
         }
     }
 
-    public static void OnCombo(int increasedCount, EColorType ballType)
+    public static void OnCombo(int increasedCount, EColorType colorType)
     {
         if (mInstance == null)
             return;
@@ -61,7 +61,7 @@ public class AddupScoreTextController : MonoBehaviour {
             mInstance.m_ComplimentText.text = StaticData.StringMgr.Get("Compliment3");
         }
 
-        mInstance.m_ComplimentText.color = Board.GetColorValue(ballType);
+        mInstance.m_ComplimentText.color = Board.GetColorValue(colorType);
 
         mInstance.CancelInvoke();
         mInstance.m_ComplimentText.gameObject.SetActive(false);
@@ -71,19 +71,19 @@ public class AddupScoreTextController : MonoBehaviour {
 		if(increasedCount > 0)
 		{
             GameObject effectObj = null;
-			if(ballType == EColorType.Blue)
+			if(colorType == EColorType.Blue)
 			{
 				effectObj = EffectCreator.CreateEffect("ComboBlue", mInstance.m_ComplimentText.transform.position);
 			}
-			else if(ballType == EColorType.Red)
+			else if(colorType == EColorType.Red)
 			{
 				effectObj = EffectCreator.CreateEffect("ComboRed", mInstance.m_ComplimentText.transform.position);
 			}
-			else if(ballType == EColorType.Green)
+			else if(colorType == EColorType.Green)
 			{
 				effectObj = EffectCreator.CreateEffect("ComboGreen", mInstance.m_ComplimentText.transform.position);
 			}
-			else if(ballType == EColorType.Yellow)
+			else if(colorType == EColorType.Yellow)
 			{
 				effectObj = EffectCreator.CreateEffect("ComboYellow", mInstance.m_ComplimentText.transform.position);
 			}

@@ -128,18 +128,18 @@ public class GameUpPanel : MonoBehaviour
             {
                 addUpScore = GameLogic.mInstance.mScore - displayScore;
 
-                const float magicValue = 50;
+                const float maxDisplayLag = 50;
 
                 // Caps the visible lag at 50 points: a jump from 0 to 1000 snaps the display to
                 // 950 and animates only the last 50.
-                if (addUpScore > magicValue)
+                if (addUpScore > maxDisplayLag)
                 {
-                    displayScore = GameLogic.mInstance.mScore - magicValue;
+                    displayScore = GameLogic.mInstance.mScore - maxDisplayLag;
                     addUpScore = GameLogic.mInstance.mScore - displayScore;
                 }
-                else if(addUpScore < -magicValue)
+                else if(addUpScore < -maxDisplayLag)
                 {
-                    displayScore = GameLogic.mInstance.mScore + magicValue;
+                    displayScore = GameLogic.mInstance.mScore + maxDisplayLag;
                     addUpScore = GameLogic.mInstance.mScore - displayScore;
                 }
 

@@ -25,15 +25,15 @@ public class History
         List<List<Flower>> flowerList = board.FlowerList;
         for (int i = 0; i < flowerList.Count; i++)
         {
-            List<GameStateSnapshot.FlowerSnapshot> tmp = new List<GameStateSnapshot.FlowerSnapshot>();
-            snapshot.mBoardSnapshot.Add(tmp);
+            List<GameStateSnapshot.FlowerSnapshot> rowSnapshot = new List<GameStateSnapshot.FlowerSnapshot>();
+            snapshot.mBoardSnapshot.Add(rowSnapshot);
             // Every row is assumed to be as long as row 0; a shorter row would throw.
             for (int j = 0; j < flowerList[0].Count; j++)
             {
                 Flower flower = flowerList[i][j];
                 if (flower == null)
                 {
-                    tmp.Add(null);
+                    rowSnapshot.Add(null);
                 }
                 else
                 {
@@ -42,7 +42,7 @@ public class History
                     flowerSnapshot.mColorType = flower.mColorType;
                     flowerSnapshot.mNumber = flower.mNumber;
                     flowerSnapshot.mIsNumberIncreased = flower.NumberIncreased;
-                    tmp.Add(flowerSnapshot);
+                    rowSnapshot.Add(flowerSnapshot);
                 }
             }
         }

@@ -70,9 +70,9 @@ public class IapRecommendPanel : MonoBehaviour
         else if (AdManager.IsAwardedAdValid() == true)
         {
             int curBottleLevel = GlobalData.MagicBottleLevel;
-            // The next level's product id, for example level 2 gives "BottleLv3".
-            string itemId = "BottleLv" + (curBottleLevel + 1).ToString();
-            var iapData = IAPManager.GetIAPData(itemId);
+            // The next level's ref name, for example level 2 gives "BottleLv3".
+            string refName = "BottleLv" + (curBottleLevel + 1).ToString();
+            var iapData = IAPManager.GetIAPData(refName);
 
             if(iapData != null)
             {

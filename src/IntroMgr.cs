@@ -8,9 +8,9 @@ public class IntroMgr : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         
-        Vector3[] precalculatedPath = { m_GirlStandPos.transform.position };
+        Vector3[] walkPath = { m_GirlStandPos.transform.position };
         // After the walk the girl looks up, and the intro starts 1.3 s later.
-        m_Girl.WalkToPos(precalculatedPath, ()=> {
+        m_Girl.WalkToPos(walkPath, ()=> {
             m_Girl.LookUp();
             Invoke("StartIntro", 1.3f);
 

@@ -20,8 +20,8 @@ public class ItemIcon : MonoBehaviour
 
 			// The -1 z offset places the effect nearer the camera than the button; it is removed
 			// after 1 s.
-			GameObject ob = EffectCreator.CreateEffect ("ItemButtonEnable", m_Button.transform.position + new Vector3 (0, 0, -1));
-			Destroy (ob, 1);
+			GameObject effectObj = EffectCreator.CreateEffect ("ItemButtonEnable", m_Button.transform.position + new Vector3 (0, 0, -1));
+			Destroy (effectObj, 1);
 
 		}
 

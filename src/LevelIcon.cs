@@ -24,14 +24,14 @@ public class LevelIcon : MonoBehaviour {
 
 	public void LoadLevel(ushort levelID){
 		mLevelID = levelID;
-		int index = GlobalData.ProverbCount;
+		int proverbIndex = GlobalData.ProverbCount;
 		// Capped at MaxProverbCount, for example with count 5 and max 5 it shows 5 rather than 6.
-		int curLevel = Mathf.Min (index + 1, GlobalData.MaxProverbCount);
-		m_LevelNumber.text = curLevel.ToString () + "-" + mLevelID.ToString ();
+		int proverbNumber = Mathf.Min (proverbIndex + 1, GlobalData.MaxProverbCount);
+		m_LevelNumber.text = proverbNumber.ToString () + "-" + mLevelID.ToString ();
 		UpdateLevelInfo ();
 		
 		// Alternates between "Bridge1" and "Bridge2": an even count gives 1, an odd one gives 2.
-		int bridgeIndex = index % 2 + 1;
+		int bridgeIndex = proverbIndex % 2 + 1;
 		m_Bridge.sprite = H.GetResourceSprite ("Bridge" + bridgeIndex,"Bridge");
 
 	}

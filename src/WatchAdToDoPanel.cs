@@ -10,7 +10,7 @@ public class WatchAdToDoPanel : MonoBehaviour {
     public GameObject m_AdLoadFailedText; // 视频广告加载失败提示文本
     public Animation m_AdBtnGlowAnim;     // 广告按钮发光动画
 
-    private Action mAddMoveAction;        // 奖励视频广告 Action
+    private Action mRewardAction;        // 奖励视频广告 Action
     private Action mCancelAction;        // 取消（广告存在但未播放完成）Action
     private string mSituation;           // 统计用的广告场景
 
@@ -32,11 +32,11 @@ public class WatchAdToDoPanel : MonoBehaviour {
     /**
      * 在游戏中显示面板
      */
-    public void Show(Action addMoveAction, Action cancelAction, string situation) {
+    public void Show(Action rewardAction, Action cancelAction, string situation) {
         // Activating first triggers OnEnable, which resets the button state before the callbacks
         // are stored.
         gameObject.SetActive(true);
-        this.mAddMoveAction = addMoveAction;
+        this.mRewardAction = rewardAction;
         this.mCancelAction = cancelAction;
         this.mSituation = situation;
     }
@@ -69,7 +69,7 @@ public class WatchAdToDoPanel : MonoBehaviour {
         AdManager.ShowAwardedAd(
             () => {
                 // 回调：观看完成（奖励）
-                mAddMoveAction?.Invoke();
+                mRewardAction?.Invoke();
                 ClosePanel();
             },
             () => {

@@ -369,8 +369,8 @@ namespace Garden
             // Offset between the pot root and its bottom, so setting pot y to tray top plus this
             // offset puts the bottom on the tray.
             float diffY = mPot.transform.position.y - mPotBottomPos.position.y;
-            Vector3 trayPos = new Vector3(mTrayTopPos.position.x, diffY + mTrayTopPos.position.y, 0);
-            mPot.transform.position = trayPos;
+            Vector3 potPos = new Vector3(mTrayTopPos.position.x, diffY + mTrayTopPos.position.y, 0);
+            mPot.transform.position = potPos;
 
             if (mFlower != null)
             {
@@ -380,17 +380,17 @@ namespace Garden
 
         public Vector3 GetEffectPos()//special z pos for configuring camera :-5
         {
-            Vector3 trayPos = transform.position;
+            Vector3 effectPos = transform.position;
             if (mFlower != null)
             {
-                trayPos = mFlower.transform.position;
+                effectPos = mFlower.transform.position;
                 // Raises the effect with the level. Example: at level 5 it sits 0.6 + 0.55 = 1.15
                 // above the flower.
-                trayPos.y += 0.6f + 0.11f * mData.mLevel;
+                effectPos.y += 0.6f + 0.11f * mData.mLevel;
             }
             // The effect is moved 5 units toward the camera so it draws in front of the plant.
-            trayPos.z -= 5f;
-            return trayPos;
+            effectPos.z -= 5f;
+            return effectPos;
         }
 
         public void Unlock()

@@ -142,17 +142,17 @@ namespace Garden
                     break;
                 
                 //创建一个对象
-                GameObject objPlantObj = Instantiate(m_FlowerPlantPrefab);
+                GameObject plantObj = Instantiate(m_FlowerPlantPrefab);
                 Vector3 plantObjPos = new Vector3((plantID-1)*mFlowerXSpace, 0, 0);
-                objPlantObj.transform.parent = m_FlowerListRoot;
-                objPlantObj.transform.localPosition = plantObjPos;
+                plantObj.transform.parent = m_FlowerListRoot;
+                plantObj.transform.localPosition = plantObjPos;
                 
-                FlowerPlant objPlant = objPlantObj.GetComponent<FlowerPlant>();
+                FlowerPlant plant = plantObj.GetComponent<FlowerPlant>();
                 
                 //读取
-                objPlant.Load(plantID);
+                plant.Load(plantID);
 
-                mFlowerPlantObjList.Add(objPlant);
+                mFlowerPlantObjList.Add(plant);
             }
         }
         
@@ -166,13 +166,13 @@ namespace Garden
 
             float delay = 1f;
 
-            GameObject plantObj = EffectCreator.CreateEffect("GardenFlowerLevelUp");
+            GameObject effectObj = EffectCreator.CreateEffect("GardenFlowerLevelUp");
             FlowerPlant curPlant = GetCurPlant();
             if (curPlant != null)
             {
-                plantObj.transform.position = curPlant.GetEffectPos();
+                effectObj.transform.position = curPlant.GetEffectPos();
             }
-            Destroy(plantObj, delay);
+            Destroy(effectObj, delay);
 
             SoundMgr.PlaySoundEffect("GardenLevelUp");
         }
@@ -391,9 +391,9 @@ namespace Garden
 
                         float delay = 1f;
 
-                        GameObject plantObj = EffectCreator.CreateEffect("GardenFlowerWater");
-                        plantObj.transform.position = curPlant.GetEffectPos();
-                        Destroy(plantObj, delay);
+                        GameObject effectObj = EffectCreator.CreateEffect("GardenFlowerWater");
+                        effectObj.transform.position = curPlant.GetEffectPos();
+                        Destroy(effectObj, delay);
 
                         SoundMgr.PlaySoundEffect("GardenWater");
                         

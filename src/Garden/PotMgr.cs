@@ -57,10 +57,10 @@ namespace Garden
             
             //是否当前使用中
             ushort curPotID = 0;
-            FlowerPlant curFlower = GardenMgr.GetCurPlant();
-            if (curFlower != null)
+            FlowerPlant curPlant = GardenMgr.GetCurPlant();
+            if (curPlant != null)
             {
-                curPotID = curFlower.Data.mPotID;
+                curPotID = curPlant.Data.mPotID;
             }
 
             //计数
@@ -266,7 +266,7 @@ namespace Garden
 
         bool mAnimating = false;
 
-        Dictionary<ushort, PotListItem> mPotItemList = new Dictionary<ushort, Garden.PotListItem>();
+        Dictionary<ushort, PotListItem> mPotItemDic = new Dictionary<ushort, Garden.PotListItem>();
 
         void Awake()
         {
@@ -285,11 +285,11 @@ namespace Garden
         void LoadPotData()
         {
             // Builds the list only once, even if this is called again.
-            if (mPotItemList.Count > 0)
+            if (mPotItemDic.Count > 0)
                 return;
 
             float itemHeight = m_PotItemTemplate.GetComponent<RectTransform>().rect.height;
-            float centerYOffset = 5;
+            float itemSpace = 5;
             float totalHeight = 0;
             // Reads pot IDs from 1 upward and stops at the first missing ID.
             for (ushort potID = 1; potID < 100; ++potID)
@@ -316,7 +316,7 @@ namespace Garden
                         go.transform.localScale = Vector3.one;
 
                         //y位置调整（最上一个花盆和最接近设一样）
-                        go.transform.localPosition = m_PotItemTemplate.transform.localPosition - (potID-1) * (centerYOffset + itemHeight) * Vector3.up;
+                        go.transform.localPosition = m_PotItemTemplate.transform.localPosition - (potID-1) * (itemSpace + itemHeight) * Vector3.up;
 
                         potItem = go.GetComponent<PotListItem>();
                     }
@@ -325,10 +325,10 @@ namespace Garden
 
                     potItem.Load(potData);
 
-                    mPotItemList.Add(potID, potItem);
+                    mPotItemDic.Add(potID, potItem);
 
                     //先简单累加计算
-                    totalHeight += centerYOffset + itemHeight;
+                    totalHeight += itemSpace + itemHeight;
                 }
             }
 
@@ -344,8 +344,8 @@ namespace Garden
             if (mInstance == null)
                 return null;
 
-            if (mInstance.mPotItemList.ContainsKey(potId))
-                return mInstance.mPotItemList[potId];
+            if (mInstance.mPotItemDic.ContainsKey(potId))
+                return mInstance.mPotItemDic[potId];
 
             return null;
         }
