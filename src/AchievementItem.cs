@@ -31,13 +31,13 @@ public class AchievementItem : MonoBehaviour
 		if(achievement.mAchieved)
 		{
 			m_ItemPanel.sprite = m_AchievedPanelSprite;
-			m_AchievedSign.gameObject.SetActive(true);
+			m_AchievedSign.SetActive(true);
 			m_RedDot.SetActive(achievement.mUnread);
 		}
 		else
 		{
 			m_ItemPanel.sprite = m_NotAchievedPanelSprite;
-			m_AchievedSign.gameObject.SetActive(false);
+			m_AchievedSign.SetActive(false);
 			m_RedDot.SetActive(false);
 		}
 	}

@@ -48,8 +48,7 @@ public class Achievement
         if (mData == null)
             return null;
 
-        Sprite sp = H.GetResourceSprite(mData.mIconName, "AchievementIcons");
-        return sp;
+        return H.GetResourceSprite(mData.mIconName, "AchievementIcons");
     }
 
     public string GetTitle()

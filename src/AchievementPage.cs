@@ -48,10 +48,10 @@ public class AchievementPage : MonoBehaviour
             if (mItemList.Count <= totalCount)
             {
                 AchievementItem newItem = Object.Instantiate(m_AchievementItemSample);
-                mItemList.Add(newItem.GetComponent<AchievementItem>());
+                mItemList.Add(newItem);
                 newItem.name = "achievement" + totalCount;
                 RectTransform newItemRectTrans = newItem.transform as RectTransform;
-                newItemRectTrans.transform.SetParent(m_ContentRoot);
+                newItemRectTrans.SetParent(m_ContentRoot);
                 newItemRectTrans.localScale = sampleRectTrans.localScale;
                 newItemRectTrans.offsetMax = sampleRectTrans.offsetMax;
                 newItemRectTrans.offsetMin = sampleRectTrans.offsetMin;

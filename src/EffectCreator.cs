@@ -11,7 +11,7 @@ public class EffectCreator
         if (prefab == null)
             return null;
 
-        return (GameObject)Object.Instantiate(prefab);
+        return Object.Instantiate(prefab);
     }
 
     public static GameObject CreateEffect(string name, Vector3 position)

@@ -233,7 +233,7 @@ public class GameLogic : LogicStateMachine
             }
         }
 
-        var firstPlantData = StaticDataMgr.mInstance.mPlantDataMap[(ushort)1];
+        var firstPlantData = StaticDataMgr.mInstance.mPlantDataMap[1];
         // The first plant shows a full guide on the level after its unlock level. Later plants
         // only get a tip.
         if (mInstance.mCurLevel == (firstPlantData.mUnlockLevel + 1) && Garden.FlowerPlant.PlantData.IsPlantLocked(1) && GuideMgr.CanShowGuide("Guide_UnlockFirstFlower"))

@@ -34,7 +34,7 @@ public class GameUpPanel : MonoBehaviour
     void Start()
     {
         this.m_MovesTextCopy.gameObject.SetActive(false);
-        this.m_ColorScoreTipObj.gameObject.SetActive(false);
+        this.m_ColorScoreTipObj.SetActive(false);
     }
 
     void OnEnable()

@@ -53,7 +53,7 @@ public class IAPItemButton : MonoBehaviour {
 			m_ItemPriceText.text = iapData.mPrice.ToString();
 		}
 		if (m_ItemCountText != null){
-			m_ItemCountText.text = (iapData.mParamCount).ToString();
+			m_ItemCountText.text = iapData.mParamCount.ToString();
 		}
 
 	}

@@ -23,8 +23,6 @@ public class LoseUI : MonoBehaviour
     public UnityEngine.UI.Text m_P2_ScoreTextGreen;
     public UnityEngine.UI.Text m_P2_ScoreTextBlue;
 
-    static System.Action fn;
-
 
     // Use this for initialization
     void Start()

@@ -55,8 +55,7 @@ public class UnityAdMgr : IAdMgr
         // Stored only after the ready check, so a failed show never replaces a pending callback.
         mInterstitialCloseAction = onCloseAction;
 
-		ShowAdPlacementContent ad = null;
-		ad = Monetization.GetPlacementContent(mInterstitialID) as ShowAdPlacementContent;
+		ShowAdPlacementContent ad = Monetization.GetPlacementContent(mInterstitialID) as ShowAdPlacementContent;
 
         // Define optional show parameters. For regular interstitial and banner ads, except for useDefaultEndScreen property,
         // we recommend defining options for per-show callbacks only when customizing behavior is needed.

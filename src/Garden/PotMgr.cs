@@ -266,7 +266,7 @@ namespace Garden
 
         bool mAnimating = false;
 
-        Dictionary<ushort, PotListItem> mPotItemDic = new Dictionary<ushort, Garden.PotListItem>();
+        Dictionary<ushort, PotListItem> mPotItemDic = new Dictionary<ushort, PotListItem>();
 
         void Awake()
         {
@@ -297,7 +297,7 @@ namespace Garden
                 if (!StaticData.StaticDataMgr.mInstance.mPotDataMap.ContainsKey(potID))
                     break;
 
-                Garden.PotData potData = new Garden.PotData();
+                PotData potData = new PotData();
                 if (potData.Load(potID))
                 {
                     PotListItem potItem = null;
