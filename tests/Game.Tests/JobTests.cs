@@ -10,12 +10,12 @@ using GoogleMobileAds.Api;
 using Xunit;
 
 /// <summary>
-/// One test per job of JOBS.md, from the start on typed commands.
+/// One test per job the game does, from the start on typed commands.
 /// </summary>
 public class JobTests : GameTest
 {
     [Fact]
-    public void J01_Launch_LoadsAndSavesProgress_SecondLaunchReadsItBack()
+    public void Launch_LoadsAndSavesProgress_SecondLaunchReadsItBack()
     {
         Assert.Equal((5, 1, 1, 0, 20), (GlobalData.SuperFlowerCount, GlobalData.CurLevel, GlobalData.MagicBottleLevel, GlobalData.ProverbCount, GlobalData.TotalLevelCount));
         Assert.Equal(1, PlayerPrefs.GetInt("LaunchCount"));
@@ -30,11 +30,11 @@ public class JobTests : GameTest
         Assert.Contains("sSuperFlowerCount 8", File.ReadAllText(file));
 
         Relaunch();
-        Assert.Equal((8, 3, 2), (GlobalData.SuperFlowerCount, (int)GlobalData.CurLevel, PlayerPrefs.GetInt("LaunchCount")));
+        Assert.Equal((8, 3, 2), (GlobalData.SuperFlowerCount, GlobalData.CurLevel, PlayerPrefs.GetInt("LaunchCount")));
     }
 
     [Fact]
-    public void J02_Intro_GirlWalksAndLooksUp_GuideShows_CloseOrSkipGoesToAward()
+    public void Intro_GirlWalksAndLooksUp_GuideShows_CloseOrSkipGoesToAward()
     {
         GirlController girl = Find<GirlController>("Girl");
         Wait(5);
@@ -53,7 +53,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J03_DailyAward_ClaimAndAdClaimAddFlowers_SecondVisitSameDayGoesToMenu()
+    public void DailyAward_ClaimAndAdClaimAddFlowers_SecondVisitSameDayGoesToMenu()
     {
         Run("load Award");
         Assert.Equal(StringMgr.Get("Daily_CanClaim"), TextAt("Day1/StateText"));
@@ -74,7 +74,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J04_PlayLevel_StartsWithMovesAndGoals_LinkScoresRefillsMovesLadybugsSwitches()
+    public void PlayLevel_StartsWithMovesAndGoals_LinkScoresRefillsMovesLadybugsSwitches()
     {
         StartGame();
         Assert.Equal((30, 75, 75), (Logic.mLeftMoves, Logic.mMaxRedScore, Logic.mGreenScore));
@@ -94,7 +94,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J05_Undo_ThroughAdPanel_RestoresBoardScoresMovesAndBottle()
+    public void Undo_ThroughAdPanel_RestoresBoardScoresMovesAndBottle()
     {
         StartGame();
         string before = BoardText();
@@ -110,7 +110,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J06_RemoveFlower_BoardFallsAndRefills_NewStateIsTheUndoBaseline()
+    public void RemoveFlower_BoardFallsAndRefills_NewStateIsTheUndoBaseline()
     {
         StartGame();
         SetBoard("0,3:R1", "0,5:R1");
@@ -127,7 +127,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J07_PassLevel_PageReward_LeftMovesBlast_ProgressSaved_MapLit_NextLevel()
+    public void PassLevel_PageReward_LeftMovesBlast_ProgressSaved_MapLit_NextLevel()
     {
         StartGame();
         SetBoard("0,1:R1");
@@ -139,7 +139,7 @@ public class JobTests : GameTest
         Assert.Equal(6, GlobalData.SuperFlowerCount);
         Wait(4);
         Assert.True(Logic.mScore > 30);
-        Assert.Equal((2, 2), ((int)GlobalData.CurLevel, PlayerPrefs.GetInt("sCurLevel")));
+        Assert.Equal((2, 2), (GlobalData.CurLevel, PlayerPrefs.GetInt("sCurLevel")));
         Assert.True(Logic.m_LevelCanvas.m_LevelIcons[0].m_TowerEffect.activeSelf);
         Assert.False(Logic.m_LevelCanvas.m_LevelIcons[1].m_TowerEffect.activeSelf);
         Wait(5);
@@ -148,7 +148,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J07_PassLastLevel_AdClaimGivesFiveTimes_UnlocksProverbAndLoadsTemple()
+    public void PassLastLevel_AdClaimGivesFiveTimes_UnlocksProverbAndLoadsTemple()
     {
         StartGame(20);
         SetBoard("0,1:R1");
@@ -159,12 +159,12 @@ public class JobTests : GameTest
         Run("click LevelPassPage/DoubleClaimBtn");
         Wait(5);
         Assert.Equal(5 + reward * 5, GlobalData.SuperFlowerCount);
-        Assert.Equal((1, 1, 0), (GlobalData.ProverbCount, (int)GlobalData.CurLevel, GlobalData.SavedTotalScore));
+        Assert.Equal((1, 1, 0), (GlobalData.ProverbCount, GlobalData.CurLevel, GlobalData.SavedTotalScore));
         Assert.Equal("Temple", TextAt("Canvas/Title"));
     }
 
     [Fact]
-    public void J08_OutOfMoves_AdAddsFiveMoves_RefusalLoses_LosePages_AdRevivalRestarts()
+    public void OutOfMoves_AdAddsFiveMoves_RefusalLoses_LosePages_AdRevivalRestarts()
     {
         StartGame();
         var lost = Events("GameLose");
@@ -191,7 +191,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J09_MagicBottle_LevelStartOffersAdFill_FillsFromScore_FillButtonCoolsDown60s()
+    public void MagicBottle_LevelStartOffersAdFill_FillsFromScore_FillButtonCoolsDown60s()
     {
         CryptoPrefs.SetBool("guide_Guide_BubbleFlower_P1", true);
         StartGame(6);
@@ -210,7 +210,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J10_SuperFlowers_CounterFollows_ChargePanel_FreeAndPaidPacks()
+    public void SuperFlowers_CounterFollows_ChargePanel_FreeAndPaidPacks()
     {
         StartGame();
         Assert.Equal("5", TextAt("SuperFlowerCount/CountText"));
@@ -228,7 +228,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J11_Purchases_PaidAnswerAppliesEachFunction_RecommendPanel_PriceUpdate()
+    public void Purchases_PaidAnswerAppliesEachFunction_RecommendPanel_PriceUpdate()
     {
         StartGame();
         AppStorePlugin.SetAnswerPaidForTest(true);
@@ -261,7 +261,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J12_Ads_AdmobOrUnityAds_RewardsOnMainThread_AdOffSkipsInterstitials_EuropeObjects_WatchAdDialog()
+    public void Ads_AdmobOrUnityAds_RewardsOnMainThread_AdOffSkipsInterstitials_EuropeObjects_WatchAdDialog()
     {
         Environment.SetEnvironmentVariable("CONSENT_IN_EUROPE", "yes");
         Relaunch();
@@ -308,7 +308,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_Achievements_SavedUnreadAndTipped_PageListsUnreadFirst_CloseMarksRead()
+    public void Achievements_SavedUnreadAndTipped_PageListsUnreadFirst_CloseMarksRead()
     {
         var unreadChanged = Events("AchievementUnreadStateChagned");
         AchievementMgr.ActiveAchievement("Undo");
@@ -328,7 +328,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_Garden_UnlockByProgress_WaterLevelsUp_Browse_PayUnlock_Charge_Screenshot_Return()
+    public void Garden_UnlockByProgress_WaterLevelsUp_Browse_PayUnlock_Charge_Screenshot_Return()
     {
         GlobalData.CurLevel = 7;
         SceneLoader.LoadScene("Garden", "Game");
@@ -367,7 +367,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J15_Pots_ListWithCounts_UseSwapsCounts_TryCancelRestores_TryOkBuys()
+    public void Pots_ListWithCounts_UseSwapsCounts_TryCancelRestores_TryOkBuys()
     {
         GlobalData.CurLevel = 4;
         PlayerPrefs.SetInt("PotCount2", 1);
@@ -382,7 +382,7 @@ public class JobTests : GameTest
         Assert.Equal(("10", StringMgr.Get("PotName_1") + StringMgr.Get("CurrentPot")), (TextAt("PotList_Pot1/CountText"), TextAt("PotList_Pot1/Title")));
         Assert.False(Find<Button>("PotList_Pot1/UseBtn").interactable);
         Run("click PotList_Pot2/UseBtn");
-        Assert.Equal((2, 0, 11), ((int)plant.Data.mPotID, PotMgr.GetPot(2).Data.Count, PotMgr.GetPot(1).Data.Count));
+        Assert.Equal((2, 0, 11), (plant.Data.mPotID, PotMgr.GetPot(2).Data.Count, PotMgr.GetPot(1).Data.Count));
         Wait(1.5f);
 
         Run("click Canvas/PotBtn");
@@ -401,7 +401,7 @@ public class JobTests : GameTest
         Wait(1.5f);
         GlobalData.AddSuperFlower(15, false);
         Run("click TryPotUI/OKBtn");
-        Assert.Equal((3, 1, 0), ((int)plant.Data.mPotID, PotMgr.GetPot(2).Data.Count, GlobalData.SuperFlowerCount));
+        Assert.Equal((3, 1, 0), (plant.Data.mPotID, PotMgr.GetPot(2).Data.Count, GlobalData.SuperFlowerCount));
 
         // confirming the saved pot while another is on trial shows the saved one again
         plant.TryUsePot(2);
@@ -411,7 +411,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J16_Pause_MenuStopsGameTime_ReturnResumes()
+    public void Pause_MenuStopsGameTime_ReturnResumes()
     {
         StartGame();
         Run("click DownPanel/PauseBtn");
@@ -428,7 +428,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J17_SmallParts_ItemIcon_ColourTip_AchievementButton_LevelNumbers_GirlTurnWalkStand()
+    public void SmallParts_ItemIcon_ColourTip_AchievementButton_LevelNumbers_GirlTurnWalkStand()
     {
         StartGame();
         Button fill = Find<Button>("FillEnergy/FillEnergyBtn");

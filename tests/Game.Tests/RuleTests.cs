@@ -115,12 +115,12 @@ public class RuleTests : GameTest
 
         GlobalData.CurLevel = 19;
         GlobalData.OnLevelPassed(19, 500, 1, 2, 3, 4);
-        Assert.Equal((20, 19, 500), ((int)GlobalData.CurLevel, (int)GlobalData.HighestLevel, GlobalData.SavedTotalScore));
+        Assert.Equal((20, 19, 500), (GlobalData.CurLevel, GlobalData.HighestLevel, GlobalData.SavedTotalScore));
         Assert.Equal((1, 2, 3, 4), (GlobalData.SavedScoreRed, GlobalData.SavedScoreBlue, GlobalData.SavedScoreYellow, GlobalData.SavedScoreGreen));
         GlobalData.OnLevelPassed(20, 600, 0, 0, 0, 0);
         GlobalData.OnLevelPassed(21, 700, 0, 0, 0, 0);
         GlobalData.OnLevelPassed(5, 800, 0, 0, 0, 0);
-        Assert.Equal((20, 20), ((int)GlobalData.CurLevel, (int)GlobalData.HighestLevel));
+        Assert.Equal((20, 20), (GlobalData.CurLevel, GlobalData.HighestLevel));
         Assert.Equal((20, 20, 800), (PlayerPrefs.GetInt("sCurLevel"), PlayerPrefs.GetInt("sHighestLevel"), PlayerPrefs.GetInt("sSavedTotalScore")));
     }
 
